@@ -1,0 +1,7 @@
+public enum ConversationConditionType
+{
+    None,
+    FlagSet,
+    FlagNotSet,
+    QuestComplete,
+}

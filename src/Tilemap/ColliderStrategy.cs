@@ -1,0 +1,9 @@
+namespace Tilemap
+{
+    public enum ColliderStrategy
+    {
+        Box,
+        Polygon,
+        PhysicsShape
+    }
+}
