@@ -40,6 +40,38 @@ public class LadderTraversal : MonoBehaviour
     public static bool IsTraversing { get; private set; }
 
     private Coroutine _activeTraversal;
+    private GameObject _playerInRange;
+    private PlayerInputActions _input;
+
+    private void OnEnable()
+    {
+        if (_input == null)
+            _input = new PlayerInputActions();
+        _input.Player.Enable();
+    }
+
+    private void OnDisable()
+    {
+        _input?.Player.Disable();
+    }
+
+    private void Update()
+    {
+        if (_playerInRange != null && _input.Player.Interact.WasPressedThisFrame())
+            TryTraverse(_playerInRange);
+    }
+
+    private void OnTriggerEnter2D(Collider2D other)
+    {
+        if (other.CompareTag(playerTag))
+            _playerInRange = other.gameObject;
+    }
+
+    private void OnTriggerExit2D(Collider2D other)
+    {
+        if (other.CompareTag(playerTag))
+            _playerInRange = null;
+    }
 
     // -------------------------------------------------------------------------
     // Traversal request

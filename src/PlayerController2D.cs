@@ -245,6 +245,12 @@ public class PlayerController2D : MonoBehaviour
 
             if (_input.Player.Heal.WasPressedThisFrame())
                 _flowerInventory?.UseFlower();
+
+            if (_input.Player.Attack.WasPressedThisFrame())
+            {
+                GetComponent<PlayerAttack>()?.PerformAttack();
+                NotifyModules((IPlayerModule m) => m.OnPlayerAttack());
+            }
         }
         else
         {

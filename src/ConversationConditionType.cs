@@ -1,7 +1,0 @@
-public enum ConversationConditionType
-{
-    None,
-    FlagSet,
-    FlagNotSet,
-    QuestComplete,
-}

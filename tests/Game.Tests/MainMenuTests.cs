@@ -1,0 +1,38 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+
+public class MainMenuTests : GameTest
+{
+    private static void Click(string name)
+    {
+        foreach (Button button in Object.FindObjectsByType<Button>(FindObjectsSortMode.None))
+            if (button.name == name) button.onClick.Invoke();
+    }
+
+    [Fact]
+    public void StartLoadsTheFirstLevel()
+    {
+        Scenes.AddAll();
+        Host.Start();
+
+        Click("Start");
+        Frames(1);
+
+        Assert.Equal("1level", SceneManager.GetActiveScene().name);
+        Assert.NotNull(GameObject.FindWithTag("Player"));
+    }
+
+    [Fact]
+    public void QuitSetsTheQuitFlag()
+    {
+        Scenes.AddAll();
+        Host.Start();
+
+        Click("Quit");
+
+        Assert.True(Host.QuitRequested);
+    }
+}
