@@ -1,7 +1,10 @@
 using System;
 using System.IO;
+using System.Linq;
+using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.StandIn;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -37,6 +40,10 @@ public abstract class GameTest : IDisposable
         Host.Frame();
         Host.Release(key);
     }
+
+    /// <summary>Clicks the Button on the active object of that name.</summary>
+    protected static void Click(string name)
+        => UnityEngine.Object.FindObjectsByType<Button>(FindObjectsSortMode.None).First(b => b.name == name).onClick.Invoke();
 
     /// <summary>What Debug printed while action ran.</summary>
     protected static string Log(Action action)

@@ -1,17 +1,10 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
-using UnityEngine.UI;
 using Xunit;
 
 public class MainMenuTests : GameTest
 {
-    private static void Click(string name)
-    {
-        foreach (Button button in Object.FindObjectsByType<Button>(FindObjectsSortMode.None))
-            if (button.name == name) button.onClick.Invoke();
-    }
-
     [Fact]
     public void StartLoadsTheFirstLevel()
     {
