@@ -49,13 +49,13 @@ public class OneWayPlatform : MonoBehaviour
     {
         _passingThrough = true;
 
-        // Turn off one-way so player can pass in any direction briefly.
-        _effector.useOneWay = false;
+        // Turn off the collider so the player falls through briefly.
+        _col.enabled = false;
 
         yield return new WaitForSeconds(passThroughDuration);
 
-        // Restore one-way behaviour.
-        _effector.useOneWay = true;
+        // Restore the collider.
+        _col.enabled = true;
         _passingThrough = false;
     }
 }
