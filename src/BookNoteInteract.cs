@@ -73,7 +73,7 @@ public class BookNoteInteract : MonoBehaviour
     {
         if (!other.CompareTag(playerTag)) return;
         _playerInside = false;
-        if (hintUI != null) hintUI.SetActive(false);
         if (_open) Close();
+        if (hintUI != null) hintUI.SetActive(false);
     }
 }
