@@ -163,14 +163,10 @@ public class KillOnTouch : MonoBehaviour
     private IEnumerator DamageOverTimeRoutine(PlayerHealth player)
     {
         // First hit could be applied immediately if damageOnEnter is true,
-        // otherwise wait one interval first.
+        // otherwise the loop's wait makes it come one interval after entry.
         if (damageOnEnter)
         {
             ApplyDOTTick(player);
-        }
-        else
-        {
-            yield return new WaitForSeconds(damageInterval);
         }
 
         while (player != null && !player.IsDead)
