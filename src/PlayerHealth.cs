@@ -34,7 +34,7 @@ public class PlayerHealth : MonoBehaviour
         _rb       = GetComponent<Rigidbody2D>();
         _animator = GetComponent<Animator>();
 
-        if (GameStateManager.Instance != null && GameStateManager.Instance.SavedHealth >= 0f)
+        if (GameStateManager.Instance != null && GameStateManager.Instance.SavedHealth > 0f)
             _currentHealth = GameStateManager.Instance.SavedHealth;
         else
             _currentHealth = maxHealth;
