@@ -259,8 +259,8 @@ namespace Camera
                 layerTransform.position += moveDelta;
             }
 
-            _centerX += dX;
-            _centerY += dY;
+            _centerX += cameraDelta.x;
+            _centerY += cameraDelta.y;
 
             if (_grid != null)
             {
