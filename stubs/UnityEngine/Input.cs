@@ -16,9 +16,7 @@ namespace UnityEngine
 
     public static class Input
     {
-        public static bool GetKey(KeyCode key) => Keyboard.current[ToKey(key)].isPressed;
         public static bool GetKeyDown(KeyCode key) => Keyboard.current[ToKey(key)].wasPressedThisFrame;
-        public static bool GetKeyUp(KeyCode key) => Keyboard.current[ToKey(key)].wasReleasedThisFrame;
 
         private static Key ToKey(KeyCode key)
             => key == KeyCode.Return ? Key.Enter : Enum.TryParse(key.ToString(), out Key k) ? k : Key.None;
@@ -43,7 +41,6 @@ namespace UnityEngine.InputSystem
 
         public bool isPressed => Keyboard.s_held.Contains(_key);
         public bool wasPressedThisFrame => isPressed && !Keyboard.s_previous.Contains(_key);
-        public bool wasReleasedThisFrame => !isPressed && Keyboard.s_previous.Contains(_key);
     }
 
     public class Keyboard
@@ -89,13 +86,9 @@ namespace UnityEngine.InputSystem
 
         public InputAction(string name = null, InputActionType type = InputActionType.Value, string binding = null)
         {
-            this.name = name;
-            this.type = type;
             if (binding != null) AddBinding(binding);
         }
 
-        public string name { get; }
-        public InputActionType type { get; }
         public bool enabled { get; private set; }
 
         public void Enable() => enabled = true;
@@ -146,9 +139,8 @@ namespace UnityEngine.InputSystem
     {
         private readonly List<InputAction> _actions = new List<InputAction>();
 
-        public InputActionMap(string name = null) { this.name = name; }
+        public InputActionMap(string name = null) { }
 
-        public string name { get; }
         public bool enabled { get; private set; }
 
         public InputAction AddAction(string name, InputActionType type = InputActionType.Value, string binding = null)

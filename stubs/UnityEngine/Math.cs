@@ -14,7 +14,6 @@ namespace UnityEngine
         public static Vector2 zero => new Vector2(0f, 0f);
         public static Vector2 one => new Vector2(1f, 1f);
         public static Vector2 up => new Vector2(0f, 1f);
-        public static Vector2 down => new Vector2(0f, -1f);
         public static Vector2 left => new Vector2(-1f, 0f);
         public static Vector2 right => new Vector2(1f, 0f);
 
@@ -31,12 +30,6 @@ namespace UnityEngine
         }
 
         public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
-
-        public static Vector2 Lerp(Vector2 a, Vector2 b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
-        }
 
         // Critically damped spring, as Unity documents SmoothDamp (unlimited speed).
         public static Vector2 SmoothDamp(Vector2 current, Vector2 target, ref Vector2 currentVelocity, float smoothTime)
@@ -86,7 +79,6 @@ namespace UnityEngine
         public float z;
 
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-        public Vector3(float x, float y) { this.x = x; this.y = y; z = 0f; }
 
         public static Vector3 zero => new Vector3(0f, 0f, 0f);
         public static Vector3 one => new Vector3(1f, 1f, 1f);
@@ -159,7 +151,6 @@ namespace UnityEngine
         public Color(float r, float g, float b, float a = 1f) { this.r = r; this.g = g; this.b = b; this.a = a; }
 
         public static Color white => new Color(1f, 1f, 1f);
-        public static Color black => new Color(0f, 0f, 0f);
         public static Color red => new Color(1f, 0f, 0f);
         public static Color green => new Color(0f, 1f, 0f);
         public static Color blue => new Color(0f, 0f, 1f);
@@ -178,8 +169,6 @@ namespace UnityEngine
         public float height;
 
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-
-        public Vector2 size => new Vector2(width, height);
     }
 
     public struct Bounds
@@ -217,25 +206,17 @@ namespace UnityEngine
         public int yMax => position.y + size.y;
     }
 
-    // Only scale is kept: the stand-in has no rotation.
+    // The identity alone: the stand-in's tiles have no transform of their own.
     public struct Matrix4x4
     {
-        private Vector3 _scale;
-        private bool _set;
+        public static Matrix4x4 identity => default;
 
-        public static Matrix4x4 identity => Scale(Vector3.one);
-
-        public static Matrix4x4 Scale(Vector3 scale) => new Matrix4x4 { _scale = scale, _set = true };
-
-        public Vector3 lossyScale => _set ? _scale : Vector3.one;
+        public Vector3 lossyScale => Vector3.one;
     }
 
     public static class Mathf
     {
-        public const float Infinity = float.PositiveInfinity;
-
         public static float Abs(float f) => Math.Abs(f);
-        public static int Abs(int v) => Math.Abs(v);
         public static float Min(float a, float b) => a < b ? a : b;
         public static int Min(int a, int b) => a < b ? a : b;
         public static float Max(float a, float b) => a > b ? a : b;

@@ -21,8 +21,6 @@ namespace UnityEngine
 
         public virtual string name { get => _name; set => _name = value; }
 
-        public int GetInstanceID() => _id;
-
         public override string ToString() => name;
         public override bool Equals(object other) => ReferenceEquals(this, other);
         public override int GetHashCode() => _id;
@@ -53,10 +51,7 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             GameObject source = original as GameObject ?? (original as Component)?.gameObject;
-            if (source == null)
-            {
-                return original is ScriptableObject so ? (T)(Object)so.Clone() : original;
-            }
+            if (source == null) return original;
             GameObject copy = Host.CloneHierarchy(source, parent);
             if (original is GameObject) return (T)(Object)copy;
             int index = source._components.IndexOf((Component)(Object)original);
@@ -201,8 +196,6 @@ namespace UnityEngine
             instance.name = "";
             return instance;
         }
-
-        internal ScriptableObject Clone() => (ScriptableObject)MemberwiseClone();
     }
 
     public class YieldInstruction { }

@@ -35,7 +35,6 @@ namespace UnityEngine
         public RigidbodyType2D bodyType = RigidbodyType2D.Dynamic;
         public bool simulated = true;
         public float gravityScale = 1f;
-        public float mass = 1f;
         public Vector2 linearVelocity;
         private Vector2 _force;
 
@@ -47,14 +46,14 @@ namespace UnityEngine
 
         public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
         {
-            if (mode == ForceMode2D.Impulse) linearVelocity += force / mass;
+            if (mode == ForceMode2D.Impulse) linearVelocity += force;
             else _force += force;
         }
 
         internal void Integrate(float dt)
         {
             if (bodyType == RigidbodyType2D.Dynamic)
-                linearVelocity += (Physics2D.gravity * gravityScale + _force / mass) * dt;
+                linearVelocity += (Physics2D.gravity * gravityScale + _force) * dt;
             _force = Vector2.zero;
         }
     }
@@ -114,13 +113,6 @@ namespace UnityEngine
         internal override Bounds LocalBounds() => new Bounds(Vector3.zero, size);
     }
 
-    public class CircleCollider2D : Collider2D
-    {
-        public float radius = 0.5f;
-
-        internal override Bounds LocalBounds() => new Bounds(Vector3.zero, new Vector3(radius * 2f, radius * 2f, 0f));
-    }
-
     public class PolygonCollider2D : Collider2D
     {
         private readonly List<Vector2[]> _paths = new List<Vector2[]>();
@@ -136,8 +128,6 @@ namespace UnityEngine
         }
 
         public void SetPath(int index, Vector2[] points) => _paths[index] = (Vector2[])points.Clone();
-
-        public Vector2[] GetPath(int index) => (Vector2[])_paths[index].Clone();
 
         internal override Bounds LocalBounds()
         {

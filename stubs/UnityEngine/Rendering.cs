@@ -73,18 +73,15 @@ namespace UnityEngine
         private readonly Dictionary<int, Texture> _textures = new Dictionary<int, Texture>();
         private readonly HashSet<string> _keywords = new HashSet<string>();
 
-        public Material(Shader shader) { this.shader = shader; }
+        public Material(Shader shader) { }
 
         public Material(Material source)
         {
-            shader = source.shader;
             name = source.name;
             _floats = new Dictionary<int, float>(source._floats);
             _textures = new Dictionary<int, Texture>(source._textures);
             _keywords = new HashSet<string>(source._keywords);
         }
-
-        public Shader shader { get; set; }
 
         public void SetFloat(int nameID, float value) => _floats[nameID] = value;
         public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
@@ -189,51 +186,18 @@ namespace UnityEngine
             => Drawn.Add(new Drawing { shape = shape, from = from, to = to, size = size, color = color });
     }
 
-    public struct Keyframe
-    {
-        public float time;
-        public float value;
-        public float inTangent;
-        public float outTangent;
-
-        public Keyframe(float time, float value, float inTangent, float outTangent)
-        {
-            this.time = time;
-            this.value = value;
-            this.inTangent = inTangent;
-            this.outTangent = outTangent;
-        }
-    }
-
     public class AnimationCurve
     {
-        private readonly Keyframe[] _keys;
+        private float _timeStart, _valueStart, _timeEnd, _valueEnd;
 
-        public AnimationCurve(params Keyframe[] keys) { _keys = keys.OrderBy(k => k.time).ToArray(); }
-
+        // Two keys with flat tangents: a smoothstep between them, clamped outside.
         public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-            => new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
+            => new AnimationCurve { _timeStart = timeStart, _valueStart = valueStart, _timeEnd = timeEnd, _valueEnd = valueEnd };
 
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            float slope = (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
-        }
-
-        // Cubic Hermite between the two keys around time, clamped outside the keys.
         public float Evaluate(float time)
         {
-            if (_keys.Length == 0) return 0f;
-            if (time <= _keys[0].time) return _keys[0].value;
-            if (time >= _keys[_keys.Length - 1].time) return _keys[_keys.Length - 1].value;
-            int i = 0;
-            while (time > _keys[i + 1].time) i++;
-            Keyframe a = _keys[i], b = _keys[i + 1];
-            float dt = b.time - a.time;
-            float t = (time - a.time) / dt;
-            float t2 = t * t, t3 = t2 * t;
-            return (2f * t3 - 3f * t2 + 1f) * a.value + (t3 - 2f * t2 + t) * a.outTangent * dt
-                + (-2f * t3 + 3f * t2) * b.value + (t3 - t2) * b.inTangent * dt;
+            float t = Mathf.Clamp01((time - _timeStart) / (_timeEnd - _timeStart));
+            return _valueStart + (_valueEnd - _valueStart) * t * t * (3f - 2f * t);
         }
     }
 }

@@ -1,5 +1,5 @@
-// Stand-in for Unity's tilemaps: a Tilemap keeps its tiles by cell, with a cell size and per-cell
-// transform matrices; TilemapRenderer draws nothing.
+// Stand-in for Unity's tilemaps: a Tilemap keeps its tiles by cell, with a cell size; tiles have
+// no transform of their own. TilemapRenderer draws nothing.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -15,7 +15,6 @@ namespace UnityEngine.Tilemaps
     public class Tilemap : Component
     {
         private readonly Dictionary<Vector3Int, TileBase> _tiles = new Dictionary<Vector3Int, TileBase>();
-        private readonly Dictionary<Vector3Int, Matrix4x4> _matrices = new Dictionary<Vector3Int, Matrix4x4>();
 
         public Vector3 cellSize { get; set; } = new Vector3(1f, 1f, 0f);
 
@@ -40,10 +39,7 @@ namespace UnityEngine.Tilemaps
 
         public bool HasTile(Vector3Int position) => _tiles.ContainsKey(position);
 
-        public void SetTransformMatrix(Vector3Int position, Matrix4x4 transform) => _matrices[position] = transform;
-
-        public Matrix4x4 GetTransformMatrix(Vector3Int position)
-            => _matrices.TryGetValue(position, out Matrix4x4 m) ? m : Matrix4x4.identity;
+        public Matrix4x4 GetTransformMatrix(Vector3Int position) => Matrix4x4.identity;
 
         public Vector3 GetCellCenterWorld(Vector3Int position)
             => transform.TransformPoint(new Vector3((position.x + 0.5f) * cellSize.x, (position.y + 0.5f) * cellSize.y, 0f));

@@ -29,8 +29,6 @@ namespace UnityEngine
         public Transform root => _parent is null ? this : _parent.root;
         public int childCount => _children.Count;
 
-        public Transform GetChild(int index) => _children[index];
-
         public void SetParent(Transform parent) => SetParent(parent, true);
 
         public void SetParent(Transform parent, bool worldPositionStays)
@@ -64,7 +62,6 @@ namespace UnityEngine
 
     public class RectTransform : Transform
     {
-        public Vector2 offsetMin { get; set; }
         public Vector2 offsetMax { get; set; }
     }
 }
