@@ -1,5 +1,5 @@
-// Stand-in for Unity's audio: clips, sources and the mixer keep their settings and play state;
-// no sound is made.
+// Stand-in for Unity's audio: clips, sources and the mixer keep their settings and play state
+// (the host starts a playOnAwake source's clip when the source is enabled); no sound is made.
 using System.Collections.Generic;
 
 namespace UnityEngine

@@ -160,6 +160,7 @@ public class SceneTests : GameTest
         SceneManager.LoadScene("MainMenu");
         Frames(2);
         Assert.Same(music, Object.FindObjectsByType<MusicPlayer>(FindObjectsSortMode.None).Single());
+        Assert.True(music.audioSource.isPlaying);
     }
 
     [Fact]

@@ -173,6 +173,7 @@ namespace UnityEngine.StandIn
             if (c is Behaviour b && b._enabled && !c._live && !c._destroyed && c.gameObject.activeInHierarchy)
             {
                 c._live = true;
+                if (c is AudioSource source && source.playOnAwake && source.clip != null) source.Play();
                 Call(c, "OnEnable");
             }
         }
