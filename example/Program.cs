@@ -1,12 +1,14 @@
 /*
- * The start: does the Unity player's part. It adds the scenes MainMenu and 1level, starts, and
- * runs frames as it reads typed commands from standard input:
+ * The start: does the Unity player's part. It adds the scenes MainMenu and 1level, starts and
+ * runs the first frame, then runs frames as it reads typed commands from standard input:
  *   press KEY     the key is down for one frame     hold KEY / release KEY
  *   wait N        runs N frames                     click NAME   clicks that Button
+ *   set NAME V    sets that Slider, as a drag would
  *   state         prints the game's state           quit
  * What the game's Debug prints is the output. It ends at Application.Quit, quit or end of input.
  */
 using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.InputSystem;
@@ -20,6 +22,7 @@ public static class Program
     {
         Scenes.AddAll();
         Host.Start();
+        Host.Frame();
 
         string line;
         while (!Host.QuitRequested && (line = Console.ReadLine()) != null)
@@ -47,6 +50,9 @@ public static class Program
                 case "click":
                     Click(arg);
                     break;
+                case "set":
+                    SetSlider(arg);
+                    break;
                 case "state":
                     PrintState();
                     break;
@@ -66,6 +72,15 @@ public static class Program
         Button button = UnityEngine.Object.FindObjectsByType<Button>(FindObjectsSortMode.None).FirstOrDefault(b => b.name == name);
         if (button != null) button.onClick.Invoke();
         else Console.WriteLine($"No active button '{name}'.");
+    }
+
+    private static void SetSlider(string arg)
+    {
+        int split = arg.LastIndexOf(' ');
+        string name = arg.Substring(0, Math.Max(split, 0)).Trim();
+        Slider slider = UnityEngine.Object.FindObjectsByType<Slider>(FindObjectsInactive.Include, FindObjectsSortMode.None).FirstOrDefault(s => s.name == name);
+        if (slider != null) slider.value = float.Parse(arg.Substring(split + 1), CultureInfo.InvariantCulture);
+        else Console.WriteLine($"No slider '{name}'.");
     }
 
     private static void PrintState()

@@ -124,7 +124,7 @@ public static class Scenes
         var player = new GameObject("Player") { tag = "Player" };
         player.transform.position = position;
         player.AddComponent<Player>();
-        player.AddComponent<Rigidbody2D>();
+        player.AddComponent<Rigidbody2D>().gravityScale = 4f;
         player.AddComponent<BoxCollider2D>();
         player.AddComponent<Animator>();
         player.AddComponent<PlayerController2D>();

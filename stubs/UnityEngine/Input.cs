@@ -40,13 +40,13 @@ namespace UnityEngine.InputSystem
         internal KeyControl(Key key) { _key = key; }
 
         public bool isPressed => Keyboard.s_held.Contains(_key);
-        public bool wasPressedThisFrame => isPressed && !Keyboard.s_previous.Contains(_key);
+        public bool wasPressedThisFrame => Keyboard.s_pressed.Contains(_key);
     }
 
     public class Keyboard
     {
         internal static readonly HashSet<Key> s_held = new HashSet<Key>();
-        internal static readonly HashSet<Key> s_previous = new HashSet<Key>();
+        internal static readonly HashSet<Key> s_pressed = new HashSet<Key>();
         private static readonly List<(Key key, bool down)> s_queued = new List<(Key, bool)>();
 
         public static Keyboard current { get; } = new Keyboard();
@@ -57,12 +57,12 @@ namespace UnityEngine.InputSystem
 
         internal static void BeginFrame()
         {
-            s_previous.Clear();
-            s_previous.UnionWith(s_held);
+            s_pressed.Clear();
             foreach (var (key, down) in s_queued)
             {
-                if (down) s_held.Add(key);
-                else s_held.Remove(key);
+                // A release and a new press queued for the same frame still count as a press.
+                if (down && s_held.Add(key)) s_pressed.Add(key);
+                else if (!down) s_held.Remove(key);
             }
             s_queued.Clear();
         }
@@ -70,7 +70,7 @@ namespace UnityEngine.InputSystem
         internal static void Reset()
         {
             s_held.Clear();
-            s_previous.Clear();
+            s_pressed.Clear();
             s_queued.Clear();
         }
 

@@ -68,8 +68,8 @@ public class PlayerTests : GameTest
     }
 
     [Theory]
-    [InlineData(true, 10f)]
-    [InlineData(false, 5f)]
+    [InlineData(true, 2.35f)]
+    [InlineData(false, 1.85f)]
     public void LettingGoOfSpaceEarlyJumpsLower(bool hold, float peak)
     {
         Level();
@@ -82,12 +82,13 @@ public class PlayerTests : GameTest
             Host.Frame();
             top = Math.Max(top, Pos.y - 0.5f);
         }
-        Assert.InRange(top, peak - 0.5f, peak + 0.5f);
+        Assert.InRange(top, peak - 0.1f, peak + 0.1f);
+        Assert.Equal(100f, P<PlayerHealth>().CurrentHealth);
     }
 
     [Theory]
     [InlineData(1f, true)]
-    [InlineData(4.5f, false)]
+    [InlineData(2.5f, false)]
     public void SpaceJustBeforeLandingJumpsOnLanding(float height, bool jumps)
     {
         Level();
@@ -200,12 +201,12 @@ public class PlayerTests : GameTest
         GameObject pad = null;
         Level(extra: () =>
         {
-            pad = Scenes.Trigger("Pad", new Vector2(0f, 3f), new Vector2(1f, 0.5f));
+            pad = Scenes.Trigger("Pad", new Vector2(0f, 1.5f), new Vector2(1f, 0.5f));
             pad.AddComponent<Animator>();
             pad.AddComponent<JumpPad>();
         });
         Host.Press(Key.Space);
-        Until(() => Pos.y > 4f);
+        Until(() => Pos.y > 2.3f);
         Assert.True(V.y < 14f);
         Assert.False(Anim(pad.transform, "Bounce"));
     }
