@@ -1,5 +1,5 @@
 // Stand-in for Unity's tilemaps: a Tilemap keeps its tiles by cell, with a cell size; tiles have
-// no transform of their own. TilemapRenderer draws nothing.
+// no transform of their own. TilemapRenderer draws nothing; its bounds are those of the tiles.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -45,5 +45,19 @@ namespace UnityEngine.Tilemaps
             => transform.TransformPoint(new Vector3((position.x + 0.5f) * cellSize.x, (position.y + 0.5f) * cellSize.y, 0f));
     }
 
-    public class TilemapRenderer : Renderer { }
+    public class TilemapRenderer : Renderer
+    {
+        public override Bounds bounds
+        {
+            get
+            {
+                Tilemap tilemap = GetComponent<Tilemap>();
+                if (tilemap == null || tilemap.cellBounds.size.x == 0) return base.bounds;
+                BoundsInt cells = tilemap.cellBounds;
+                var box = new Bounds(tilemap.transform.TransformPoint(Vector3.Scale(new Vector3(cells.xMin, cells.yMin, 0f), tilemap.cellSize)), Vector3.zero);
+                box.Encapsulate(tilemap.transform.TransformPoint(Vector3.Scale(new Vector3(cells.xMax, cells.yMax, 0f), tilemap.cellSize)));
+                return box;
+            }
+        }
+    }
 }
