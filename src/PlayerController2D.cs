@@ -55,6 +55,7 @@ public class PlayerController2D : MonoBehaviour
     private Animator _animator;
     private PlayerHealth _playerHealth;
     private FlowerInventory _flowerInventory;
+    private PlayerAttack _playerAttack;
     private PlayerInputActions _input;
 
     private bool _isGrounded;
@@ -101,6 +102,7 @@ public class PlayerController2D : MonoBehaviour
         _animator = GetComponent<Animator>();
         _playerHealth = GetComponent<PlayerHealth>();
         _flowerInventory = GetComponent<FlowerInventory>();
+        _playerAttack = GetComponent<PlayerAttack>();
 
         var noFriction = new PhysicsMaterial2D("NoFriction");
         noFriction.friction = 0f;
@@ -248,7 +250,7 @@ public class PlayerController2D : MonoBehaviour
 
             if (_input.Player.Attack.WasPressedThisFrame())
             {
-                GetComponent<PlayerAttack>()?.PerformAttack();
+                _playerAttack?.PerformAttack();
                 NotifyModules((IPlayerModule m) => m.OnPlayerAttack());
             }
         }
