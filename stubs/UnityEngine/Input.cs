@@ -31,7 +31,7 @@ namespace UnityEngine.InputSystem
         Space, Escape, Enter, UpArrow, DownArrow, LeftArrow, RightArrow
     }
 
-    public enum InputActionType { Value, Button, PassThrough }
+    public enum InputActionType { Value, Button }
 
     public class KeyControl
     {

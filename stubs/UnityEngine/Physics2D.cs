@@ -60,7 +60,7 @@ namespace UnityEngine
 
     public class Collider2D : Behaviour
     {
-        public enum CompositeOperation { None, Merge, Intersect, Difference, Flip }
+        public enum CompositeOperation { None, Merge }
 
         public bool isTrigger;
         public bool usedByEffector;
@@ -142,8 +142,8 @@ namespace UnityEngine
     // Has no shape of its own: the colliders merged into it collide.
     public class CompositeCollider2D : Collider2D
     {
-        public enum GeometryType { Outlines, Polygons }
-        public enum GenerationType { Synchronous, Manual }
+        public enum GeometryType { Polygons }
+        public enum GenerationType { Manual }
 
         public GeometryType geometryType;
         public GenerationType generationType;

@@ -20,11 +20,7 @@ namespace UnityEngine
 
         public Vector3 lossyScale => _parent is null ? localScale : Vector3.Scale(_parent.lossyScale, localScale);
 
-        public Transform parent
-        {
-            get => _parent;
-            set => SetParent(value, true);
-        }
+        public Transform parent => _parent;
 
         public Transform root => _parent is null ? this : _parent.root;
         public int childCount => _children.Count;

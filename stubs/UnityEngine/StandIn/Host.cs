@@ -26,8 +26,8 @@ namespace UnityEngine.StandIn
         private static int s_pendingLoad = -1;
         private static double s_fixedAccumulator;
 
-        internal static double s_time;
-        internal static double s_unscaledTime;
+        private static double s_time;
+        private static double s_unscaledTime;
 
         /// <summary>Set by Application.Quit.</summary>
         public static bool QuitRequested { get; internal set; }
@@ -397,14 +397,6 @@ namespace UnityEngine.StandIn
                 var result = (IDictionary)Activator.CreateInstance(value.GetType());
                 foreach (DictionaryEntry entry in dictionary) result[entry.Key] = entry.Value;
                 copy = result;
-                return true;
-            }
-            if (value.GetType().IsDefined(typeof(SerializableAttribute)))
-            {
-                copy = Activator.CreateInstance(value.GetType(), true);
-                foreach (FieldInfo field in value.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-                    if ((field.IsPublic || field.IsDefined(typeof(SerializeField))) && TryCopyValue(field.GetValue(value), map, standIn, out object item))
-                        field.SetValue(copy, item);
                 return true;
             }
             return standIn;
