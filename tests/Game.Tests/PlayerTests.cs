@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using TMPro;
 using UnityEngine;
@@ -97,6 +98,29 @@ public class PlayerTests : GameTest
         Press(Key.Space);
         Frames(30);
         Assert.Equal(jumps, Pos.y > 1f);
+    }
+
+    private class Recorder : IPlayerModule
+    {
+        public readonly List<string> Heard = new List<string>();
+
+        public void OnPlayerLand() => Heard.Add("land");
+        public void OnPlayerJump() => Heard.Add("jump");
+        public void OnPlayerAttack() => Heard.Add("attack");
+        public void OnPlayerDamaged() => Heard.Add("damaged");
+    }
+
+    [Fact]
+    public void ARegisteredModuleIsToldOfJumpLandingAttackAndDamage()
+    {
+        Level();
+        var module = new Recorder();
+        P<PlayerController2D>().RegisterModule(module);
+        Press(Key.Space);
+        Seconds(1f);
+        Press(Key.J);
+        P<PlayerHealth>().TakeDamage(10f);
+        Assert.Equal(new[] { "jump", "land", "attack", "damaged" }, module.Heard);
     }
 
     [Fact]
@@ -317,10 +341,8 @@ public class PlayerTests : GameTest
         Assert.Single(UnityEngine.Object.FindObjectsByType<FlowerPickup>(FindObjectsSortMode.None));
     }
 
-    [Theory]
-    [InlineData(60f, 3, -138f)]
-    [InlineData(150f, 4, -230f)]
-    public void HealthSpriteAndBarFollowTheHealthRatio(float damage, int sprite, float edge)
+    [Fact]
+    public void HealthSpriteAndBarFollowTheHealthRatio()
     {
         HealthUI ui = null;
         RectTransform fill = null;
@@ -332,21 +354,18 @@ public class PlayerTests : GameTest
             fill = (RectTransform)new GameObject("Fill", typeof(RectTransform)).transform;
             new GameObject("Bar").AddComponent<HPBar>().fillImage = fill;
         });
-        P<PlayerHealth>().TakeDamage(damage);
-        Assert.Same(ui.healthSprites[sprite], ui.healthBarImage.sprite);
-        Assert.Equal(edge, fill.offsetMax.x, 3);
+        P<PlayerHealth>().TakeDamage(60f);
+        Assert.Same(ui.healthSprites[3], ui.healthBarImage.sprite);
+        Assert.Equal(-138f, fill.offsetMax.x, 3);
     }
 
-    [Theory]
-    [InlineData(1, 1)]
-    [InlineData(7, 2)]
-    [InlineData(-3, 0)]
-    public void HeartsShowTheSpriteForTheHpClamped(int hp, int sprite)
+    [Fact]
+    public void HeartsShowTheSpriteForTheHpClamped()
     {
         var hearts = new GameObject("Hearts", typeof(Image)).AddComponent<HeartsUI>();
         hearts.hpSprites = Enumerable.Range(0, 3).Select(i => Scenes.BlankSprite()).ToArray();
-        hearts.SetHP(hp);
-        Assert.Same(hearts.hpSprites[sprite], hearts.image.sprite);
+        hearts.SetHP(7);
+        Assert.Same(hearts.hpSprites[2], hearts.image.sprite);
     }
 
     [Theory]

@@ -44,7 +44,8 @@ public class ScreenTests : GameTest
         Assert.Equal("W", story.text);
         Host.Frame(0.025f);
         Assert.Equal("Wh", story.text);
-        while (!story.text.EndsWith("use for it.")) Host.Frame();
+        for (int i = 0; i < 600 && !story.text.EndsWith("use for it."); i++) Host.Frame();
+        Assert.EndsWith("use for it.", story.text);
         Seconds(0.4f);
         Press(Key.Space);
         Assert.Equal("Intro", Active);

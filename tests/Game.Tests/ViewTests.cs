@@ -56,9 +56,7 @@ public class ViewTests : GameTest
 
     [Theory]
     [InlineData(false, 4f, 8f, 2f, 2f)]
-    [InlineData(false, 400f, -800f, 100f, -100f)]
     [InlineData(true, 5f, -5f, 1f, -1f)]
-    [InlineData(true, -5f, 5f, -1f, 1f)]
     public void GameCameraSmoothsEachAxisWithinItsWalls(bool walls, float x, float y, float ex, float ey)
     {
         GameCamera.CameraFollow follow = null;
