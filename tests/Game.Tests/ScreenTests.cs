@@ -18,13 +18,6 @@ public class ScreenTests : GameTest
 
     private static bool Shown(string name) => Object.FindObjectsByType<Transform>(FindObjectsSortMode.None).Any(t => t.name == name);
 
-    /// <summary>Presses key, then runs the frame that releases it.</summary>
-    private static void Tap(Key key)
-    {
-        Press(key);
-        Frames(1);
-    }
-
     [Fact]
     public void IntroTypesTheStoryThenSpaceLoadsTheGame()
     {
@@ -63,17 +56,17 @@ public class ScreenTests : GameTest
         Host.AddScene("MainMenu", Scenes.MainMenu);
         Host.Start();
         Frames(1);
-        Tap(Key.Escape);
+        Press(Key.Escape);
         Assert.True(Shown("PausePanel"));
         Assert.Equal(0f, Time.timeScale);
-        Tap(Key.Escape);
+        Press(Key.Escape);
         Assert.False(Shown("PausePanel"));
         Assert.Equal(1f, Time.timeScale);
-        Tap(Key.Escape);
+        Press(Key.Escape);
         Click("Resume");
         Assert.False(Shown("PausePanel"));
         Assert.Equal(1f, Time.timeScale);
-        Tap(Key.Escape);
+        Press(Key.Escape);
         Click("Quit to Desktop");
         Assert.True(Host.QuitRequested);
         Click("Quit to Menu");
@@ -200,17 +193,17 @@ public class ScreenTests : GameTest
         });
         Frames(2);
         Assert.True(Shown("Hint"));
-        Tap(Key.E);
+        Press(Key.E);
         Assert.True(Shown("Note") && !Shown("Hint"));
         Assert.Equal(0f, Time.timeScale);
-        Tap(Key.E);
+        Press(Key.E);
         Assert.False(Shown("Note"));
         Assert.Equal(1f, Time.timeScale);
-        Tap(Key.E);
-        Tap(Key.Escape);
+        Press(Key.E);
+        Press(Key.Escape);
         Assert.False(Shown("Note"));
         Assert.Equal(1f, Time.timeScale);
-        Tap(Key.E);
+        Press(Key.E);
         Time.timeScale = 1f; // time runs again, as another note's close sets it
         Host.Press(Key.RightArrow);
         Seconds(0.5f);
@@ -223,10 +216,10 @@ public class ScreenTests : GameTest
     {
         Load(() => Add<OpenNoteOnQ>("Q").notePanel = new GameObject("Note"));
         Assert.False(Shown("Note"));
-        Tap(Key.Q);
+        Press(Key.Q);
         Assert.True(Shown("Note"));
         Assert.Equal(0f, Time.timeScale);
-        Tap(Key.Q);
+        Press(Key.Q);
         Assert.False(Shown("Note"));
         Assert.Equal(1f, Time.timeScale);
     }
@@ -244,7 +237,7 @@ public class ScreenTests : GameTest
             Scenes.Button(ui.panelRoot.transform, "Close", ui.Close);
         });
         Frames(1);
-        Tap(Key.Q);
+        Press(Key.Q);
         Assert.Equal("Day one", text.text);
         Assert.True(Shown("DiaryPanel"));
         Assert.Equal(0f, Time.timeScale);
