@@ -99,13 +99,13 @@ public class BossAI : MonoBehaviour
         if (_movingRight)
         {
             transform.Translate(Vector2.right * currentSpeed * Time.deltaTime);
-            if (Vector2.Distance(_startPos, transform.position) >= moveDistance)
+            if (transform.position.x - _startPos.x >= moveDistance)
             { _movingRight = false; Flip(); }
         }
         else
         {
             transform.Translate(Vector2.left * currentSpeed * Time.deltaTime);
-            if (Vector2.Distance(_startPos, transform.position) >= moveDistance)
+            if (_startPos.x - transform.position.x >= moveDistance)
             { _movingRight = true; Flip(); }
         }
     }
@@ -190,6 +190,7 @@ public class BossAI : MonoBehaviour
         if (source != null)
         {
             float xDir = (transform.position.x > source.position.x) ? 1f : -1f;
+            StopAllCoroutines();
             StartCoroutine(KnockbackRoutine(xDir));
         }
         CheckPhaseTransition();

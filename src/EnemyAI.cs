@@ -77,13 +77,13 @@ public class EnemyAI : MonoBehaviour, IDamageable
         if (_movingRight)
         {
             transform.Translate(Vector2.right * speed * Time.deltaTime);
-            if (Vector2.Distance(_startPos, transform.position) >= moveDistance)
+            if (transform.position.x - _startPos.x >= moveDistance)
             { _movingRight = false; Flip(); }
         }
         else
         {
             transform.Translate(Vector2.left * speed * Time.deltaTime);
-            if (Vector2.Distance(_startPos, transform.position) >= moveDistance)
+            if (_startPos.x - transform.position.x >= moveDistance)
             { _movingRight = true; Flip(); }
         }
     }
@@ -127,6 +127,8 @@ public class EnemyAI : MonoBehaviour, IDamageable
         if (_anim != null) _anim.SetBool("Dead", true);
         Collider2D col = GetComponent<Collider2D>();
         if (col != null) col.enabled = false;
+        DisableHitbox();
+        enabled = false;
         Destroy(gameObject, 1.5f);
     }
 

@@ -27,6 +27,12 @@ public class WorldTests : GameTest
         Seconds(0.2f);
         Assert.True(anim.GetBool("Attack"));
         Assert.Equal(80f, ph.CurrentHealth);
+
+        enemy.TakeDamage(30f);
+        anim.ResetTrigger("Attack");
+        Seconds(1.2f);
+        Assert.False(anim.GetBool("Attack") || enemy.hitbox.activeSelf);
+        Assert.Equal(80f, ph.CurrentHealth);
     }
 
     [Fact]
@@ -75,6 +81,23 @@ public class WorldTests : GameTest
         Seconds(distance + 0.1f);
         Assert.Equal(1f, enemy.localScale.x);
         Assert.Equal(-distance, enemy.position.x, 0.2f);
+    }
+
+    [Theory]
+    [InlineData(typeof(EnemyAI))]
+    [InlineData(typeof(BossAI))]
+    public void AFoeChasedPastItsPatrolWalksBackOnceThePlayerIsGone(Type foe)
+    {
+        Transform player = null, enemy = null;
+        Load(() => { player = Player(-3f).transform; enemy = new GameObject("Walker", foe).transform; });
+        Seconds(1f);
+        MoveTo(player, -6f);
+        Seconds(1f);
+        float chasedTo = enemy.position.x;
+        MoveTo(player, -40f);
+        Seconds(1f);
+        Assert.True(chasedTo < -4f && enemy.position.x > chasedTo + 1.5f);
+        Assert.Equal(1f, enemy.localScale.x);
     }
 
     [Fact]
