@@ -53,6 +53,13 @@ public class LadderTraversal : MonoBehaviour
     private void OnDisable()
     {
         _input?.Player.Disable();
+
+        // A tween cut short by a disable, destroy or scene load would leave every ladder locked
+        if (_activeTraversal != null)
+        {
+            IsTraversing = false;
+            _activeTraversal = null;
+        }
     }
 
     private void Update()

@@ -110,6 +110,7 @@ public class PlayerController2D : MonoBehaviour
         _col.sharedMaterial = noFriction;
 
         _jumpsRemaining = maxJumps;
+        _fallPeakY = transform.position.y;
         _input = new PlayerInputActions();
 
         if (_col is CapsuleCollider2D capsule)
@@ -144,7 +145,7 @@ public class PlayerController2D : MonoBehaviour
         // again. Tear both flags down here so the next DamageRoutine starts from a clean slate.
         StopAllCoroutines();
         _isDamaged  = false;
-        _isCrouching = false;
+        SetCrouch(false);
         _isReviving  = false;
 
         // Also clear animator triggers so they don't fire on the next scene's player.
@@ -204,7 +205,13 @@ public class PlayerController2D : MonoBehaviour
             || (_playerHealth != null && (_playerHealth.IsKnockedBack || _playerHealth.IsDead));
 
         if (_isGrounded) _coyoteTimer = coyoteTime;
-        else _coyoteTimer -= Time.deltaTime;
+        else
+        {
+            // Coyote time ran out without a jump: the ground jump is gone, only air jumps are left.
+            if (_coyoteTimer > 0f && _coyoteTimer <= Time.deltaTime && _jumpsRemaining == (hasDoubleJump ? 2 : maxJumps))
+                _jumpsRemaining--;
+            _coyoteTimer -= Time.deltaTime;
+        }
 
         if (_input.Player.Jump.WasPressedThisFrame()) _jumpBufferTimer = jumpBufferTime;
         else _jumpBufferTimer -= Time.deltaTime;
@@ -259,8 +266,10 @@ public class PlayerController2D : MonoBehaviour
             _moveInput = 0f;
         }
 
-        // Rising — keep tracking the peak height
-        if (_rb.linearVelocity.y >= 0f || _isGrounded)
+        // Standing — the peak is where the player stands; rising — keep tracking the peak height
+        if (_isGrounded && _wasGroundedLastFrame)
+            _fallPeakY = transform.position.y;
+        else if (_rb.linearVelocity.y >= 0f || _isGrounded)
             _fallPeakY = Mathf.Max(_fallPeakY, transform.position.y);
 
         // Track falling state — write only on change so the flag doesn't thrash every frame

@@ -4,6 +4,7 @@ using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.InputSystem;
+using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
@@ -53,19 +54,21 @@ public class PlayerTests : GameTest
 
     private static bool Anim(Component c, string name) => c.GetComponent<Animator>().GetBool(name);
 
-    [Fact]
-    public void RunTurnsAndJumpsAfterRunningOffALedge()
+    [Theory]
+    [InlineData(50.6f, true)]
+    [InlineData(51.5f, false)]
+    public void RunTurnsAndJumpsJustAfterRunningOffALedge(float x, bool jumps)
     {
         Level(x: 48f);
         Hold(Key.A, 10);
         Assert.Equal(-7f, V.x);
         Assert.True(Pos.x < 48f && P<Transform>().localScale.x < 0f);
         Host.Press(Key.D);
-        Until(() => Pos.x > 50.6f);
+        Until(() => Pos.x > x);
         Assert.True(P<Transform>().localScale.x > 0f);
         Press(Key.Space);
-        Assert.Equal(14f, V.y);
-        Assert.True(Anim(P<Transform>(), "Jump"));
+        Assert.Equal(jumps, V.y == 14f);
+        Assert.Equal(jumps, Anim(P<Transform>(), "Jump"));
     }
 
     [Theory]
@@ -193,12 +196,28 @@ public class PlayerTests : GameTest
     [InlineData(2f, 0f, 100f)]
     [InlineData(7.75f, 0f, 76f)]
     [InlineData(7.75f, 10f, 90f)]
-    public void LandingAfterALongFallCostsHealth(float fall, float max, float health)
+    [InlineData(2f, 0f, 100f, -10f)]
+    public void LandingAfterALongFallCostsHealth(float fall, float max, float health, float ground = 0f)
     {
-        Level(y: 0.5f + fall);
+        Level(y: ground + 0.5f + fall, extra: () => Scenes.Solid("Low", new Vector2(0f, ground - 0.5f), new Vector2(4f, 1f)));
         P<PlayerController2D>().fallDamageMax = max;
         Seconds(2f);
         Assert.Equal(health, P<PlayerHealth>().CurrentHealth);
+    }
+
+    [Fact]
+    public void HoppingAfterRidingDownOnTheGroundCostsNoHealth()
+    {
+        Transform lift = null;
+        Level(y: 10.5f, extra: () => lift = Scenes.Solid("Lift", new Vector2(0f, 9.5f), new Vector2(4f, 1f)).transform);
+        for (int i = 0; i < 300; i++)
+        {
+            lift.position -= Vector3.up * 0.02f;
+            Host.Frame();
+        }
+        Press(Key.Space);
+        Seconds(1f);
+        Assert.Equal(100f, P<PlayerHealth>().CurrentHealth);
     }
 
     [Fact]
@@ -404,20 +423,23 @@ public class PlayerTests : GameTest
         Assert.Equal(doubleJump, V.y == 14f);
     }
 
+    private static LadderTraversal Ladder(LadderTraversal.TraversalMode mode)
+    {
+        Scenes.Solid("Ledge", new Vector2(0f, 5.5f), new Vector2(2f, 1f));
+        LadderTraversal ladder = Scenes.Trigger("Ladder", new Vector2(0f, 3f), new Vector2(0.5f, 6f)).AddComponent<LadderTraversal>();
+        ladder.pointA = At(0f, 0.5f);
+        ladder.pointB = At(0f, 6.4f);
+        ladder.traversalMode = mode;
+        return ladder;
+    }
+
     [Theory]
     [InlineData(LadderTraversal.TraversalMode.Instant)]
     [InlineData(LadderTraversal.TraversalMode.Smooth)]
     public void EOnALadderTakesThePlayerToTheFarEnd(LadderTraversal.TraversalMode mode)
     {
         LadderTraversal ladder = null;
-        Level(extra: () =>
-        {
-            Scenes.Solid("Ledge", new Vector2(0f, 5.5f), new Vector2(2f, 1f));
-            ladder = Scenes.Trigger("Ladder", new Vector2(0f, 3f), new Vector2(0.5f, 6f)).AddComponent<LadderTraversal>();
-            ladder.pointA = At(0f, 0.5f);
-            ladder.pointB = At(0f, 6.4f);
-            ladder.traversalMode = mode;
-        });
+        Level(extra: () => ladder = Ladder(mode));
         bool smooth = mode == LadderTraversal.TraversalMode.Smooth;
         Press(Key.E);
         Assert.Equal(smooth ? 0.5f : 6.5f, Pos.y, 1);
@@ -428,6 +450,18 @@ public class PlayerTests : GameTest
         Seconds(1f);
         Assert.Equal(6.5f, Pos.y, 3);
         Assert.True(P<PlayerController2D>().enabled);
+    }
+
+    [Fact]
+    public void ASceneLoadMidClimbLeavesTheLaddersFree()
+    {
+        Level(extra: () => Ladder(LadderTraversal.TraversalMode.Smooth));
+        Press(Key.E);
+        SceneManager.LoadScene("Test");
+        Frames(3);
+        Press(Key.E);
+        Seconds(1f);
+        Assert.Equal(6.5f, Pos.y, 3);
     }
 
     [Fact]
