@@ -29,9 +29,12 @@ public class CameraFollow : MonoBehaviour
 
     private Rigidbody2D _rb;
     private Transform _previousTarget;
+    // The follow position before pixel snapping, so small steps toward the target still add up.
+    private Vector3 _smoothPosition;
 
     void Start()
     {
+        _smoothPosition = transform.position;
         TryAssignTarget();
         UpdateRigidbodyReference();
     }
@@ -61,7 +64,7 @@ public class CameraFollow : MonoBehaviour
         else
         {
             newPos = Vector3.Lerp(
-                transform.position,
+                _smoothPosition,
                 desiredPos,
                 1f - Mathf.Exp(-followSpeed * Time.deltaTime));
         }
@@ -72,6 +75,7 @@ public class CameraFollow : MonoBehaviour
             newPos.x = Mathf.Clamp(newPos.x, minX, maxX);
             newPos.y = Mathf.Clamp(newPos.y, minY, maxY);
         }
+        _smoothPosition = newPos;
 
         // Pixel-perfect snap: round XY to nearest world-space pixel.
         if (pixelSnap && pixelsPerUnit > 0)

@@ -65,7 +65,12 @@ namespace Camera
 
         private void LateUpdate()
         {
-            if (!_initialized) return;
+            if (!_initialized)
+            {
+                ResolveCamera();
+                if (cameraTarget == null) return;
+                Initialize();
+            }
 
             if (cameraTarget == null)
             {

@@ -85,7 +85,7 @@ public class ViewTests : GameTest
             cam = Camera(0f).AddComponent<CameraFollow>().transform;
             var sky = new GameObject("Sky");
             sky.AddComponent<SpriteRenderer>().sprite = Sprite.Create(new Texture2D(32, 16), new Rect(0f, 0f, 32f, 16f), new Vector2(0.5f, 0.5f), 16f);
-            Background(sky.transform, 0f, cam);
+            Background(sky.transform, 0f);
         });
         Run(3f);
 
