@@ -230,8 +230,8 @@ namespace Tilemap
                 col.offset = host.transform.InverseTransformPoint(
                     new Vector3(worldX, worldY, 0f));
                 col.size = new Vector2(
-                    mergedWidth * fillData.size.x,
-                    mergedHeight * fillData.size.y);
+                    (mergedWidth - 1) * cellSize.x + fillData.size.x,
+                    (mergedHeight - 1) * cellSize.y + fillData.size.y);
                 col.compositeOperation =
                     Collider2D.CompositeOperation.Merge;
 
@@ -347,7 +347,7 @@ namespace Tilemap
                             new Vector2(
                                 pb.size.x - edgeShrink * 2f,
                                 pb.size.y - edgeShrink * 2f),
-                            new Vector2(pb.center.x, pb.center.y) + spriteOffset,
+                            new Vector2(pb.center.x, pb.center.y),
                             ColliderStrategy.Box);
                     }
 

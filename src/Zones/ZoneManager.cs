@@ -52,11 +52,13 @@ namespace Zones
 
         public void EnterZone(ZoneData zone, Bounds triggerBounds)
         {
-            if (zone == null || zone == _currentZone) return;
+            if (zone == null) return;
 
-            _currentZone   = zone;
             _currentBounds = triggerBounds;
             _hasBounds     = true;
+            if (zone == _currentZone) return;
+
+            _currentZone   = zone;
 
             ApplyParallax(zone);
             ApplyAudio(zone);
@@ -65,7 +67,8 @@ namespace Zones
 
         public void EnterZone(ZoneData zone)
         {
-            EnterZone(zone, default);
+            // No bounds: the zone has no edges, so edge falloff keeps its tracks at full volume.
+            EnterZone(zone, new Bounds(Vector3.zero, Vector3.positiveInfinity));
         }
 
         public void ExitZone(ZoneData zone)

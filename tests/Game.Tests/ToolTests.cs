@@ -96,6 +96,22 @@ public class ToolTests : GameTest
         player.position = new Vector3(5f, 10f, 0f);
         Frames(2);
         Assert.Equal(volume, channel.volume, 0.0001f);
+
+        player.position = new Vector3(5f, 2f, 0f);
+        Frames(2);
+        Assert.Equal(0.8f, channel.volume, 0.0001f);
+    }
+
+    [Fact]
+    public void AZoneEnteredWithoutBoundsKeepsItsFalloffTrackFull()
+    {
+        ZoneManager manager = null;
+        Load(() => (manager = Manager()).playerTransform = Body(1f, 2f));
+        ZoneAudioTrack track = Track("Drips", 0.8f, 0f);
+        track.edgeFalloff.leftEnabled = true;
+        manager.EnterZone(Zone("Cave", null, track));
+        Frames(2);
+        Assert.Equal(0.8f, manager.GetComponent<AudioSource>().volume);
     }
 
     [Fact]
@@ -116,19 +132,19 @@ public class ToolTests : GameTest
         Transform host = map.transform.parent.Find("_Colliders_Ground");
         Assert.Equal(RigidbodyType2D.Static, host.GetComponent<Rigidbody2D>().bodyType);
         Assert.NotNull(host.GetComponent<CompositeCollider2D>());
-        Assert.Equal(new[] { "BoxCollider2D 4,-0.5 11.976x0.998", "BoxCollider2D -1.5,1.5 0.998x2.994" }, host.GetComponents<BoxCollider2D>().Select(Shape));
+        Assert.Equal(new[] { "BoxCollider2D 4,-0.5 11.998x0.998", "BoxCollider2D -1.5,1.5 0.998x2.998" }, host.GetComponents<BoxCollider2D>().Select(Shape));
         Assert.Equal(0.5f, player.position.y, 0.01f);
     }
 
     [Theory]
     [InlineData(0, null, "BoxCollider2D 0.5,0.5 0.98x0.98")]
     [InlineData(4, null, "BoxCollider2D 0.5,0.5 0.98x0.23")]
-    [InlineData(4, "0 -1 4 -1 4 1 0 1", "BoxCollider2D 0.75,0.5 0.48x0.23")]
+    [InlineData(4, "0 -1 4 -1 4 1 0 1", "BoxCollider2D 0.75,0.5 0.48x0.23", 0f)]
     [InlineData(4, "-4 -1 4 -1 4 1", "PolygonCollider2D 0.5,0.5 1x0.25")]
     [InlineData(4, "-4 -1 4 -1 2 1 -2 1", "PolygonCollider2D 0.5,0.5 1x0.25")]
-    public void SubTileCollidersTakeTheSpritesShape(int height, string eighths, string shape)
+    public void SubTileCollidersTakeTheSpritesShape(int height, string eighths, string shape, float pivotY = 0.5f)
     {
-        Load(() => Map(shrink: 0.01f).SetTile(new Vector3Int(0, 0, 0), Tile(height, eighths)));
+        Load(() => Map(shrink: 0.01f).SetTile(new Vector3Int(0, 0, 0), Tile(height, eighths, pivotY)));
 
         Assert.Equal(shape, Shape(Object.FindObjectsByType<Collider2D>(FindObjectsSortMode.None).Single(c => !(c is CompositeCollider2D))));
     }
@@ -200,10 +216,10 @@ public class ToolTests : GameTest
         return map;
     }
 
-    private static Tile Tile(int height, string eighths)
+    private static Tile Tile(int height, string eighths, float pivotY = 0.5f)
     {
         var tile = ScriptableObject.CreateInstance<Tile>();
-        if (height > 0) tile.sprite = Sprite.Create(new Texture2D(16, height), new Rect(0f, 0f, 16f, height), new Vector2(0.5f, 0.5f), 16f);
+        if (height > 0) tile.sprite = Sprite.Create(new Texture2D(16, height), new Rect(0f, 0f, 16f, height), new Vector2(0.5f, pivotY), 16f);
         if (eighths == null) return tile;
         float[] p = eighths.Split(' ').Select(s => int.Parse(s) / 8f).ToArray();
         tile.sprite.OverridePhysicsShape(new[] { Enumerable.Range(0, p.Length / 2).Select(i => new Vector2(p[2 * i], p[2 * i + 1])).ToArray() });
