@@ -34,7 +34,7 @@ public class DiaryInteract : MonoBehaviour
     {
         if (diaryUI == null)
         {
-            diaryUI = FindFirstObjectByType<DiaryPanelUI>();
+            diaryUI = FindFirstObjectByType<DiaryPanelUI>(FindObjectsInactive.Include);
         }
 
         if (hintUI != null)
@@ -82,7 +82,7 @@ public class DiaryInteract : MonoBehaviour
         if (Keyboard.current[openKey].wasPressedThisFrame)
         {
             if (diaryUI == null)
-                diaryUI = FindFirstObjectByType<DiaryPanelUI>();
+                diaryUI = FindFirstObjectByType<DiaryPanelUI>(FindObjectsInactive.Include);
             if (diaryUI != null)
                 diaryUI.Open(diaryText);
             if (hintUI != null)

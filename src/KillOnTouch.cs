@@ -90,7 +90,8 @@ public class KillOnTouch : MonoBehaviour
         switch (mode)
         {
             case DamageMode.InstantKill:
-                PlayEffects(other.transform.position);
+                if (triggerDeathEffects)
+                    PlayEffects(other.transform.position);
                 ph.InstantKill();
                 break;
 

@@ -68,6 +68,9 @@ namespace UnityEngine
         public static T FindFirstObjectByType<T>() where T : Object
             => Host.FindComponents(typeof(T), false).OfType<T>().FirstOrDefault();
 
+        public static T FindFirstObjectByType<T>(FindObjectsInactive findObjectsInactive) where T : Object
+            => Host.FindComponents(typeof(T), findObjectsInactive == FindObjectsInactive.Include).OfType<T>().FirstOrDefault();
+
         public static T[] FindObjectsByType<T>(FindObjectsSortMode sortMode) where T : Object
             => FindObjectsByType<T>(FindObjectsInactive.Exclude, sortMode);
 

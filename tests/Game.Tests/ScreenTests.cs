@@ -224,25 +224,27 @@ public class ScreenTests : GameTest
         Assert.Equal(1f, Time.timeScale);
     }
 
-    [Fact]
-    public void QAtADiaryShowsItsTextUntilClose()
+    [Theory]
+    [InlineData("DiaryPanel")]
+    [InlineData("DiaryUI")]
+    public void QAtADiaryShowsItsTextUntilClose(string panel)
     {
         TMP_Text text = null;
         Load(() =>
         {
             AtPlayer<DiaryInteract>("Diary").diaryText = "Day one";
             var ui = Add<DiaryPanelUI>("DiaryUI");
-            ui.panelRoot = new GameObject("DiaryPanel");
+            if (panel == "DiaryPanel") ui.panelRoot = new GameObject(panel);
             text = ui.textField = Add<TextMeshProUGUI>("Text");
-            Scenes.Button(ui.panelRoot.transform, "Close", ui.Close);
+            Scenes.Button((ui.panelRoot ?? ui.gameObject).transform, "Close", ui.Close);
         });
         Frames(1);
         Press(Key.Q);
         Assert.Equal("Day one", text.text);
-        Assert.True(Shown("DiaryPanel"));
+        Assert.True(Shown(panel));
         Assert.Equal(0f, Time.timeScale);
         Click("Close");
-        Assert.False(Shown("DiaryPanel"));
+        Assert.False(Shown(panel));
         Assert.Equal(1f, Time.timeScale);
     }
 
