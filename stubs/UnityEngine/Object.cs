@@ -66,7 +66,7 @@ namespace UnityEngine
         }
 
         public static T FindFirstObjectByType<T>() where T : Object
-            => Host.FindComponents(typeof(T), false).OfType<T>().FirstOrDefault();
+            => FindFirstObjectByType<T>(FindObjectsInactive.Exclude);
 
         public static T FindFirstObjectByType<T>(FindObjectsInactive findObjectsInactive) where T : Object
             => Host.FindComponents(typeof(T), findObjectsInactive == FindObjectsInactive.Include).OfType<T>().FirstOrDefault();
