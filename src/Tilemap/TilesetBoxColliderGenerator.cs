@@ -192,8 +192,8 @@ namespace Tilemap
 
                 // Expand up.
                 int h = startY;
-                bool canExpandDown = true;
-                while (canExpandDown)
+                bool canExpandUp = true;
+                while (canExpandUp)
                 {
                     for (int x = startX; x <= w; x++)
                     {
@@ -202,11 +202,11 @@ namespace Tilemap
                             || processed.Contains(candidate)
                             || !fillData.CanMergeWith(candidateData))
                         {
-                            canExpandDown = false;
+                            canExpandUp = false;
                             break;
                         }
                     }
-                    if (canExpandDown) h++;
+                    if (canExpandUp) h++;
                 }
 
                 // Mark merged cells.
@@ -298,8 +298,8 @@ namespace Tilemap
 
             float ppu = sprite.pixelsPerUnit;
             Rect rect = sprite.rect;
-            Matrix4x4 exact = tilemap.GetTransformMatrix(cellPos);
-            Vector3 scale = exact.lossyScale;
+            Matrix4x4 cellMatrix = tilemap.GetTransformMatrix(cellPos);
+            Vector3 scale = cellMatrix.lossyScale;
 
             // Raw sprite extents at the cell.
             float fillW = rect.width / ppu * Mathf.Abs(scale.x);
