@@ -271,11 +271,11 @@ namespace Camera
             {
                 float halfW = _gridCols * _tileW;
                 float halfH = _gridRows * _tileH;
-                int cols2 = 2 * _gridCols + 1;
-                int rows2 = 2 * _gridRows + 1;
+                int cols = 2 * _gridCols + 1;
+                int rows = 2 * _gridRows + 1;
 
-                for (int c = 0; c < cols2; c++)
-                    for (int r = 0; r < rows2; r++)
+                for (int c = 0; c < cols; c++)
+                    for (int r = 0; r < rows; r++)
                     {
                         Transform clone = _grid[c, r];
                         if (clone == null) continue;
