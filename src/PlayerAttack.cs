@@ -15,7 +15,7 @@ public class PlayerAttack : MonoBehaviour
 
     public void PerformAttack()
     {
-        Vector2 center = attackPoint != null ? (Vector2)attackPoint.position : (Vector2)transform.position;
+        Vector2 center = attackPoint != null ? attackPoint.position : transform.position;
         Collider2D[] hits = Physics2D.OverlapCircleAll(center, attackRange);
 
         if (showDebugLogs) Debug.Log($"Attack! Found {hits.Length} colliders.");
@@ -52,7 +52,7 @@ public class PlayerAttack : MonoBehaviour
 
     private void OnDrawGizmosSelected()
     {
-        Vector2 center = attackPoint != null ? (Vector2)attackPoint.position : (Vector2)transform.position;
+        Vector2 center = attackPoint != null ? attackPoint.position : transform.position;
         Gizmos.color = Color.red;
         Gizmos.DrawWireSphere(center, attackRange);
     }

@@ -42,7 +42,7 @@ public class StableCameraFollow2D : MonoBehaviour
         Vector2 targetPos2 = (_rb ? _rb.position : (Vector2)target.position) + offsetXY;
 
         // Сглаживание даже если цель многократно двигает позицию (например, ремоунт Input)
-        Vector2 camPos2 = Vector2.SmoothDamp((Vector2)transform.position, targetPos2, ref _vel, smoothTime);
+        Vector2 camPos2 = Vector2.SmoothDamp(transform.position, targetPos2, ref _vel, smoothTime);
 
         transform.position = new Vector3(camPos2.x, camPos2.y, _z);
     }

@@ -182,10 +182,9 @@ namespace Zones
             // Fade in
             if (fadeDuration > 0f)
             {
-                float startVol = 0f;
                 for (float t = 0f; t < fadeDuration; t += Time.deltaTime)
                 {
-                    float vol = Mathf.Lerp(startVol, track.volume, t / fadeDuration);
+                    float vol = Mathf.Lerp(0f, track.volume, t / fadeDuration);
                     _targetVolumes[index] = vol;
                     // Only drive source.volume directly if no edge falloff is active
                     // (Update() manages it when falloff is enabled)
