@@ -84,6 +84,9 @@ public class PlayerController2D : MonoBehaviour
     // allocating a new filter every frame.
     private ContactFilter2D _solidFilter;
 
+    // The jumps the player has on landing: two with double jump.
+    private int JumpsWhenGrounded => hasDoubleJump ? 2 : maxJumps;
+
     public void RegisterModule(IPlayerModule module)
     {
         if (!_modules.Contains(module))
@@ -208,7 +211,7 @@ public class PlayerController2D : MonoBehaviour
         else
         {
             // Coyote time ran out without a jump: the ground jump is gone, only air jumps are left.
-            if (_coyoteTimer > 0f && _coyoteTimer <= Time.deltaTime && _jumpsRemaining == (hasDoubleJump ? 2 : maxJumps))
+            if (_coyoteTimer > 0f && _coyoteTimer <= Time.deltaTime && _jumpsRemaining == JumpsWhenGrounded)
                 _jumpsRemaining--;
             _coyoteTimer -= Time.deltaTime;
         }
@@ -378,7 +381,7 @@ public class PlayerController2D : MonoBehaviour
         }
 
         if (_isGrounded && !wasGrounded)
-            _jumpsRemaining = hasDoubleJump ? 2 : maxJumps;
+            _jumpsRemaining = JumpsWhenGrounded;
     }
 
     private void CheckWall()
