@@ -52,8 +52,9 @@ namespace UnityEngine.Tilemaps
             get
             {
                 Tilemap tilemap = GetComponent<Tilemap>();
-                if (tilemap == null || tilemap.cellBounds.size.x == 0) return base.bounds;
+                if (tilemap == null) return base.bounds;
                 BoundsInt cells = tilemap.cellBounds;
+                if (cells.size.x == 0) return base.bounds;
                 var box = new Bounds(tilemap.transform.TransformPoint(Vector3.Scale(new Vector3(cells.xMin, cells.yMin, 0f), tilemap.cellSize)), Vector3.zero);
                 box.Encapsulate(tilemap.transform.TransformPoint(Vector3.Scale(new Vector3(cells.xMax, cells.yMax, 0f), tilemap.cellSize)));
                 return box;
